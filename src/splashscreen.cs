@@ -191,19 +191,16 @@ namespace jalnoren
 		{
 			if (TmpIPAddress != null && TmpIPAddress != Module1.GetIPAddress())
 			{
-				TmpIPAddress = Module1.GetIPAddress();
 				UpdateMivoLor();
 			}
 
 			if (TmpUsername != null && TmpUsername != Module1.GetUsername())
 			{
-				TmpUsername = Module1.GetUsername();
 				UpdateMivoLor();
 			}
 
 			if (TmpProxySettings != null && TmpProxySettings != Module1.GetProxySettings())
 			{
-				TmpProxySettings = Module1.GetProxySettings();
 				UpdateMivoLor();
 			}
 
