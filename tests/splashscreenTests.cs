@@ -23,6 +23,7 @@ namespace jalnoren
 		private StringWriter Log = new StringWriter();
 		private splashscreen TheForm = new splashscreen();
 		private ComponentResourceManager resources = new ComponentResourceManager(typeof(splashscreen));
+		private int Port;
 
 		public splashscreenTests()
 		{
@@ -40,8 +41,6 @@ namespace jalnoren
 			TheForm.Dispose();
 			TheAppliance.Stop();
 		}
-
-		private int Port;
 
 		private static int FreePort()
 		{
