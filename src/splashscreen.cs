@@ -189,17 +189,17 @@ namespace jalnoren
 
 		private void timer1_Tick(object sender, System.EventArgs e)
 		{
-			if (TmpIPAddress != null && TmpIPAddress != Module1.GetIPAddress())
+			if (!backgroundWorker1.IsBusy && TmpIPAddress != null && TmpIPAddress != Module1.GetIPAddress())
 			{
 				UpdateMivoLor();
 			}
 
-			if (TmpUsername != null && TmpUsername != Module1.GetUsername())
+			if (!backgroundWorker1.IsBusy && TmpUsername != null && TmpUsername != Module1.GetUsername())
 			{
 				UpdateMivoLor();
 			}
 
-			if (TmpProxySettings != null && TmpProxySettings != Module1.GetProxySettings())
+			if (!backgroundWorker1.IsBusy && TmpProxySettings != null && TmpProxySettings != Module1.GetProxySettings())
 			{
 				UpdateMivoLor();
 			}
@@ -352,7 +352,10 @@ namespace jalnoren
 					{
 						foo = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
 					}
-					AuthenticationStage = 0;
+					if (AuthenticationStage != 2)
+					{
+						AuthenticationStage = 0;
+					}
 				}
 				TmpProxySettings = Module1.GetProxySettings();
 				TmpUsername = Module1.GetUsername();
@@ -517,23 +520,52 @@ namespace jalnoren
 				System.Security.Cryptography.X509Certificates.X509Certificate2 CurCert;
 				System.Security.Cryptography.X509Certificates.X509Certificate2 DLCert;
 				IEnumerator enumerator;
+				bool Found = false;
 
-				store.Open(OpenFlags.ReadWrite);
-				DLCert = new System.Security.Cryptography.X509Certificates.X509Certificate2(TempPath + @"\cipafilter-rootca.crt", "", X509KeyStorageFlags.UserKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
-				CurrentThumbPrint = DLCert.Thumbprint;
-				enumerator = store.Certificates.Find(X509FindType.FindByIssuerName, "MivoLor Real-Time SSL Filtering", false).GetEnumerator();
-				while (enumerator.MoveNext())
+				try
 				{
-					CurCert = (System.Security.Cryptography.X509Certificates.X509Certificate2)enumerator.Current;
-					if (CurrentThumbPrint != CurCert.Thumbprint)
+					store.Open(OpenFlags.ReadWrite);
+					DLCert = new System.Security.Cryptography.X509Certificates.X509Certificate2(TempPath + @"\cipafilter-rootca.crt", "", X509KeyStorageFlags.UserKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+					CurrentThumbPrint = DLCert.Thumbprint;
+					enumerator = store.Certificates.Find(X509FindType.FindByIssuerName, "MivoLor Real-Time SSL Filtering", false).GetEnumerator();
+					while (enumerator.MoveNext())
+					{
+						CurCert = (System.Security.Cryptography.X509Certificates.X509Certificate2)enumerator.Current;
+						if (CurrentThumbPrint != CurCert.Thumbprint)
+						{
+							Module1.MsgBoxActive = true;
+							if (DialogResult.OK == MessageBox.Show("MivoLor has detected an invalid filtering certificate.\r You will now be prompted to remove the certificate.", "MivoLor Invalid Certificate Removal", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification))
+							{
+								try
+								{
+									Module1.MsgBoxActive = false;
+									store.Remove(CurCert);
+								}
+								catch (Exception Exception)
+								{
+									Module1.MsgBoxActive = false;
+									System.Console.WriteLine(Exception.Message);
+								}
+							}
+							Module1.MsgBoxActive = false;
+						}
+						else
+						{
+							Module1.MsgBoxActive = true;
+							Found = true;
+						}
+						CurCert.Reset();
+					}
+
+					if (!Module1.MsgBoxActive && !Found)
 					{
 						Module1.MsgBoxActive = true;
-						if (DialogResult.OK == MessageBox.Show("MivoLor has detected an invalid filtering certificate.\r You will now be prompted to remove the certificate.", "MivoLor Invalid Certificate Removal", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification))
+						if (DialogResult.OK == MessageBox.Show("MivoLor has detected a missing filtering certificate.\r You will now be prompted to install the certificate.\r Failure to accept may result in issues accessing websites.", "MivoLor RealTime SLL Certificate Install", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification))
 						{
 							try
 							{
+								store.Add(DLCert);
 								Module1.MsgBoxActive = false;
-								store.Remove(CurCert);
 							}
 							catch (Exception Exception)
 							{
@@ -543,32 +575,15 @@ namespace jalnoren
 						}
 						Module1.MsgBoxActive = false;
 					}
-					else
-					{
-						Module1.MsgBoxActive = true;
-					}
-					CurCert.Reset();
 				}
-
-				if (!Module1.MsgBoxActive)
+				catch (Exception Exception)
 				{
-					Module1.MsgBoxActive = true;
-					if (DialogResult.OK == MessageBox.Show("MivoLor has detected a missing filtering certificate.\r You will now be prompted to install the certificate.\r Failure to accept may result in issues accessing websites.", "MivoLor RealTime SLL Certificate Install", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification))
-					{
-						try
-						{
-							store.Add(DLCert);
-							Module1.MsgBoxActive = false;
-						}
-						catch (Exception Exception)
-						{
-							Module1.MsgBoxActive = false;
-							System.Console.WriteLine(Exception.Message);
-						}
-					}
-					Module1.MsgBoxActive = false;
+					System.Console.WriteLine(Exception.Message);
 				}
-				store.Close();
+				finally
+				{
+					store.Close();
+				}
 			}
 		}
 
