@@ -298,10 +298,10 @@ namespace jalnoren
 		private void UpdateMivoLor()
 		{
 			string WebRequestStr = null;
-			string[] webreq = null;
+			string[] WebResponseLines = null;
 			byte[] iv = null;
 			int i;
-			string encrepsonse;
+			string encresponse;
 			string WebRequestStr2;
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(splashscreen));
 			IPHostEntry TheLocalHost;
@@ -314,8 +314,8 @@ namespace jalnoren
 
 			try
 			{
-				encrepsonse = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "request=challenge");
-				if (encrepsonse != "")
+				encresponse = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "request=challenge");
+				if (encresponse != "")
 				{
 					RijndaelManaged aesEncryption = new RijndaelManaged();
 					aesEncryption.GenerateIV();
@@ -328,9 +328,9 @@ namespace jalnoren
 
 				TheLocalHost = Dns.GetHostEntry(Dns.GetHostName());
 
-				if (encrepsonse != "")
+				if (encresponse != "")
 				{
-					WebRequestStr = WebRequestStr + "command=logout&challenge=" + encrepsonse;
+					WebRequestStr = WebRequestStr + "command=logout&challenge=" + encresponse;
 				}
 				else
 				{
@@ -344,7 +344,7 @@ namespace jalnoren
 					TmpIPAddress != Module1.GetIPAddress())
 				{
 					String foo;
-					if (encrepsonse != "")
+					if (encresponse != "")
 					{
 						foo = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "iv=" + Uri.EscapeDataString(Convert.ToBase64String(iv)) + "&message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
 					}
@@ -377,11 +377,11 @@ namespace jalnoren
 						break;
 				}
 
-				if (encrepsonse != "")
+				if (encresponse != "")
 				{
 					WebRequestStr = WebRequestStr + "clientversion=" + Application.ProductVersion +
 						"&osversion=" + Environment.OSVersion + "&username=" + Module1.GetUsername() +
-						"&machine=" + Environment.MachineName + "&challenge=" + encrepsonse;
+						"&machine=" + Environment.MachineName + "&challenge=" + encresponse;
 					WebResponseStr = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "iv=" + Uri.EscapeDataString(Convert.ToBase64String(iv)) + "&message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
 				}
 				else
@@ -400,44 +400,44 @@ namespace jalnoren
 
 					WebResponseStr = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
 				}
-				webreq = new Regex("\n").Split(WebResponseStr);
+				WebResponseLines = new Regex("\n").Split(WebResponseStr);
 
-				for (i = 0; i < webreq.Length; i++)
+				for (i = 0; i < WebResponseLines.Length; i++)
 				{
-					if (webreq[i] == "hidetray=true")
+					if (WebResponseLines[i] == "hidetray=true")
 					{
 						this.notifyIcon1.Visible = false;
 					}
-					else if (webreq[i] == "hidetray=false")
+					else if (WebResponseLines[i] == "hidetray=false")
 					{
 						this.notifyIcon1.Visible = true;
 					}
-					else if (webreq[i] == "sslcert=true" && this.AuthenticationStage != 2)
+					else if (WebResponseLines[i] == "sslcert=true" && this.AuthenticationStage != 2)
 					{
 						DownloadCIPACert();
 					}
 				}
 
-				if (webreq[0] == "OK")
+				if (WebResponseLines[0] == "OK")
 				{
 					notifyIcon1.Icon = (System.Drawing.Icon)resources.GetObject("IconSuccess.Icon");
 					this.TheWebResponse = "OK";
 					this.TheWebShortResponse = "OK";
 				}
-				else if (webreq[0] == "The remote server returned an error: (404) Not Found.")
+				else if (WebResponseLines[0] == "The remote server returned an error: (404) Not Found.")
 				{
 					notifyIcon1.Icon = (System.Drawing.Icon)resources.GetObject("IconError.Icon");
 					this.TheWebResponse = "This workstation is not currently being proxied by a MivoLor.\n" +
 						" If unable to determine the cause, please contact MivoLor Support for assistance.";
 					this.TheWebShortResponse = "Not being proxied.";
 				}
-				else if (webreq[0] == "Protocol Error" || webreq[0] == "")
+				else if (WebResponseLines[0] == "Protocol Error" || WebResponseLines[0] == "")
 				{
 					notifyIcon1.Icon = (System.Drawing.Icon)resources.GetObject("IconError.Icon");
 					this.TheWebResponse = "The MivoLor does not contain a rule to process traffic from this machine.";
 					this.TheWebShortResponse = "No active filtering rule exists.";
 				}
-				else if (webreq[0] == "Domain mismatch")
+				else if (WebResponseLines[0] == "Domain mismatch")
 				{
 					notifyIcon1.Icon = (System.Drawing.Icon)resources.GetObject("IconError.Icon");
 					this.TheWebResponse = "This workstation is not joined to the proper domain.\n" +
