@@ -302,7 +302,6 @@ namespace jalnoren
 			byte[] iv = null;
 			int i;
 			string encresponse;
-			string WebRequestStr2;
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(splashscreen));
 			IPHostEntry TheLocalHost;
 			string WebResponseStr;
@@ -343,14 +342,13 @@ namespace jalnoren
 					TmpIPAddress != null &&
 					TmpIPAddress != Module1.GetIPAddress())
 				{
-					String foo;
 					if (encresponse != "")
 					{
-						foo = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "iv=" + Uri.EscapeDataString(Convert.ToBase64String(iv)) + "&message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
+						Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "iv=" + Uri.EscapeDataString(Convert.ToBase64String(iv)) + "&message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
 					}
 					else
 					{
-						foo = Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
+						Module1.HttpPost("http://my.filterservice.example/client/clienttools.php", "message=" + Uri.EscapeDataString(Module1.EncryptMessage(WebRequestStr, iv)));
 					}
 					if (AuthenticationStage != 2)
 					{
@@ -477,7 +475,7 @@ namespace jalnoren
 			{
 				try
 				{
-					WebRequestStr2 = Module1.HttpPost("http://my.filterservice.example/proxycom/logout", "");
+					Module1.HttpPost("http://my.filterservice.example/proxycom/logout", "");
 				}
 				catch (Exception Exception)
 				{
