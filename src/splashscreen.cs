@@ -269,9 +269,9 @@ namespace jalnoren
 
 		private void aboutToolStripMenuItem_Click(object sender, System.EventArgs e)
 		{
-			about frm2 = new about();
-			frm2.lblErrorMsgTxt.Text = this.TheWebResponse;
-			frm2.Show();
+			about TheAbout = new about();
+			TheAbout.lblErrorMsgTxt.Text = this.TheWebResponse;
+			TheAbout.Show();
 		}
 
 		private void backgroundWorker1_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
