@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 namespace jalnoren
 {
     public class about : System.Windows.Forms.Form
@@ -216,8 +215,7 @@ namespace jalnoren
         {            
             this.WindowState = System.Windows.Forms.FormWindowState.Minimized;
         }
-        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             try
             {
